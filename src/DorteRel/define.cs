@@ -55,6 +55,22 @@ namespace DorteRel
 
 
 
+	// 回调的 类型
+	public enum CALL_BACK_TYPE
+	{
+		GET_GOODS_LIST_FAIL,
+		CHECK_ORDER_STATUS_FAIL,
+		LOGIN_FAIL
+	}
+
+	// 订单 状态
+	public enum OREDER_STATUS_TYPE
+	{
+		COMPLETED,
+		ORDER_EXIST_BUT_NOT_ADD_MONEY
+	}
+
+
 	// ---------------------
 
 
