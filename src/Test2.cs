@@ -76,7 +76,7 @@ public class Test2 : MonoBehaviour {
             platformid = "welmeria",
             GetGoodsListUrl = "http://s2.agent.example/hgagent/billing/goodsList",
             CheckOrderStatusUrl = "http://s2.agent.example/hgagent/billing/checkOrderStatus",
-            LoginUrl = "http://s2.agent.example/hgagent/account/login"
+            LoginUrl = "https://s2.agent.example/hgagent/account/login"
 
         };
 

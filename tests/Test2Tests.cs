@@ -42,6 +42,7 @@ public class Test2Tests : IClassFixture<Scene>
     {
         string log = scene.Type("Login\n30,800=wrong\nLogin\n30,800=<password>\n30,600=\nLogin\n30,600=test_user\n");
 
+        Assert.Contains("URL : https://s2.agent.example/hgagent/account/login", log);
         Assert.Matches(@"sessionId : \w+\nserverIp : 127\.0\.0\.1", log);
         Assert.Contains("CALL_BACK_TYPE :  LOGIN_FAIL\nCALL_BACK_TYPE :  密码错误", log);
         Assert.Contains("CALL_BACK_TYPE :  LOGIN_FAIL\nCALL_BACK_TYPE :  参数不完整", log);
