@@ -94,7 +94,7 @@ namespace DorteRel
             wf.AddField("ts", unixTime);
 
             Debug.Log("GetGoodsListUrl : " + GetGoodsListUrl );
-            WWW www = new WWW(GetGoodsListUrl, wf);
+            using WWW www = new WWW(GetGoodsListUrl, wf);
 
             
             while (!www.isDone)
@@ -161,7 +161,7 @@ namespace DorteRel
             wf.AddField("areaId", ParamsObj.areaId);
             wf.AddField("ts", unixTime);
 
-            WWW www = new WWW(CheckOrderStatusUrl, wf);
+            using WWW www = new WWW(CheckOrderStatusUrl, wf);
 
             while (!www.isDone)
             {
@@ -309,7 +309,7 @@ namespace DorteRel
             wf.AddField("password", password);
             wf.AddField("ts", unixTime);
             Debug.Log("URL : " + LoginUrl );
-            WWW www = new WWW( LoginUrl , wf );
+            using WWW www = new WWW( LoginUrl , wf );
             
             while (!www.isDone)
             {

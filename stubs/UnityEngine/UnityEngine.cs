@@ -86,10 +86,11 @@ namespace UnityEngine
         }
     }
 
-    // A real HTTP POST of the form's fields, started at once.
-    public class WWW
+    // A real HTTP POST of the form's fields, started at once; Dispose stops it if it still runs.
+    public class WWW : IDisposable
     {
         readonly Task request;
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
 
         public WWW(string url, WWWForm form)
         {
@@ -101,7 +102,7 @@ namespace UnityEngine
             try
             {
                 using HttpClient client = new HttpClient();
-                HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+                HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields), cancel.Token);
                 text = await response.Content.ReadAsStringAsync();
                 if (!response.IsSuccessStatusCode)
                     error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -111,6 +112,8 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
+
+        public void Dispose() => cancel.Cancel();
 
         public bool isDone => request.IsCompleted;
         public string error { get; private set; }
