@@ -112,7 +112,7 @@ public class Test2 : MonoBehaviour {
     }
 
 
-    private void DoLgoin(LoginResultInfo loginResultInfo)
+    private void DoLogin(LoginResultInfo loginResultInfo)
     {
         Debug.Log("sessionId : " + loginResultInfo.sessionId );
         Debug.Log("serverIp : " + loginResultInfo.serverIp);
@@ -166,7 +166,7 @@ public class Test2 : MonoBehaviour {
         userPassword = GUI.TextField(new Rect(30, 800, 300, 100), userPassword);
         if (GUI.Button(new Rect(30, 200, 100, 100), "Login"))
         {
-            DorteRelMgr.GetInstance().Login(userName, userPassword, DoLgoin);
+            DorteRelMgr.GetInstance().Login(userName, userPassword, DoLogin);
         }
 
         if (GUI.Button(new Rect(200, 200, 100, 100), "Register"))
