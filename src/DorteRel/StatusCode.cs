@@ -69,8 +69,7 @@ namespace DorteRel
 			if (codeDescribeDic.ContainsKey(code) && !string.IsNullOrEmpty(codeDescribeDic[code]))
 			{
 			
-				byte[] info = System.Text.Encoding.UTF8.GetBytes(codeDescribeDic[code]);
-				return System.Text.Encoding.UTF8.GetString(info);
+				return codeDescribeDic[code];
 			}
 			return string.Empty;
 		}
